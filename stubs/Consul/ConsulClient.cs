@@ -13,8 +13,8 @@ public class ConsulClient
 
     public ConsulClient Health => this;
 
-    public async Task<QueryResult<ServiceEntry[]>> Service(string service) => new(await Http
-        .GetFromJsonAsync<ServiceEntry[]>(new Uri(Address, $"/v1/health/service/{service}?passing")));
+    public async Task<QueryResult<ServiceEntry[]>> Service(string service, string tag, bool passingOnly) => new(await Http
+        .GetFromJsonAsync<ServiceEntry[]>(new Uri(Address, $"/v1/health/service/{service}?passing={passingOnly}")));
 }
 
 public record QueryResult<T>(T Response);

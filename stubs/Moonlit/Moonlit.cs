@@ -5,11 +5,7 @@ using Moonlit.ServiceDiscovery.Abstractions;
 
 namespace Moonlit.ServiceDiscovery.Abstractions
 {
-    public class ServiceDiscoveryEntity
-    {
-        public string IP { get; set; }
-        public int Port { get; set; }
-    }
+    public class ServiceDiscoveryEntity { public string IP { get; set; } public int Port { get; set; } }
 
     public interface IServiceResolver { Task<List<ServiceDiscoveryEntity>> Resolve(string serviceName); }
 
@@ -24,8 +20,7 @@ namespace Moonlit
 
         public ICollection<string> ServiceNames => _services.Keys;
 
-        public List<ServiceDiscoveryEntity> GetServices(string serviceName) =>
-            _services.GetOrAdd(serviceName, _ => new List<ServiceDiscoveryEntity>());
+        public List<ServiceDiscoveryEntity> GetServices(string serviceName) => _services.GetOrAdd(serviceName, _ => []);
 
         public void Update(string serviceName, List<ServiceDiscoveryEntity> services) => _services[serviceName] = services;
     }

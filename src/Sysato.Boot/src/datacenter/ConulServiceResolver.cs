@@ -23,7 +23,7 @@ namespace Sysato.Boot.ServiceDiscovery.Consul
 
         public async Task<List<ServiceDiscoveryEntity>> Resolve(string serviceName)
         {
-            var healthyServices = await _consulClient.Health.Service(serviceName);
+            var healthyServices = await _consulClient.Health.Service(serviceName, null, true);
             var ips = healthyServices.Response.Select(ins => ins.Service.Address + ":" + ins.Service.Port).ToList();
             _logger.LogDebug($"发现服务 {serviceName}:{string.Join(",", ips)}");
             var list = new List<ServiceDiscoveryEntity>();
