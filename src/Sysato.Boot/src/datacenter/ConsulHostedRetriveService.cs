@@ -35,10 +35,9 @@ public class ConsulHostedRetriveService : IHostedService
         {
             while (isStarted)
             {
-                if (_serviceDiscovery is ServiceDiscoveryImpl)
+                if (_serviceDiscovery is ServiceDiscoveryImpl serviceDiscoveryImpl)
                 {
-                    var ins =(ServiceDiscoveryImpl)_serviceDiscovery;
-                     await RetriveServices(ins).AnyContext();
+                    await RetriveServices(serviceDiscoveryImpl).AnyContext();
                     await Task.Delay(2000, cancellationToken).AnyContext();
                 }
             }
